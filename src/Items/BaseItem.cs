@@ -7,6 +7,7 @@ using UnityEngine;
 using R2API;
 using UnityEngine.AddressableAssets;
 using RoR2BepInExPack;
+using GameAssetPaths = RoR2BepInExPack.GameAssetPaths;
 
 namespace LanteVik.Items
 {

@@ -9,6 +9,7 @@ using UnityEngine.AddressableAssets;
 using RoR2.ExpansionManagement;
 using RoR2.ContentManagement;
 using RoR2BepInExPack;
+using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 
 namespace LanteVik.Items
 {
