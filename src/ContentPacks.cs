@@ -14,10 +14,7 @@ namespace LanteVik {
     /// </summary>
     class ContentPacks : IContentPackProvider {
 
-        /// <summary>
-        /// Same string as the plugin GUID.
-        /// </summary>
-        public string identifier => "milalor.LanteVik";
+        public string identifier => LanteVik.PluginGUID;
 
         internal ContentPack contentPack = new ContentPack();
 
